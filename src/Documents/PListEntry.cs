@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace PListLibrary.Documents
@@ -155,8 +156,8 @@ namespace PListLibrary.Documents
 			if(item.Type != PListValueType.Float) throw new InvalidCastException("PList item is not an float type entry.");
 
 			float f;
-			// Parsed with the current culture, matching float.ToString in the reverse conversion.
-			if(Single.TryParse(item.RawValue, out f))
+			// Parsed with the invariant culture, matching float.ToString in the reverse conversion.
+			if(Single.TryParse(item.RawValue, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
 				return f;
 			else throw new InvalidCastException("PList item failed during parsing to float.");
 		}
@@ -209,7 +210,7 @@ namespace PListLibrary.Documents
 		}
 		public static implicit operator PListEntry(float f)
 		{
-			return new PListEntry(PListValueType.Float, f.ToString());
+			return new PListEntry(PListValueType.Float, f.ToString(CultureInfo.InvariantCulture));
 		}
 		public static implicit operator PListEntry(string i)
 		{
@@ -217,9 +218,9 @@ namespace PListLibrary.Documents
 		}
 		public static implicit operator PListEntry(DateTime dt)
 		{
-			// The colons are escaped so they print as literal colons rather than the culture's
-			// time separator; T and Z stay as written.
-			return new PListEntry(PListValueType.Date, dt.ToString(@"yyyy-MM-ddTHH\:mm\:ssZ"));
+			// Converted to UTC first, so the Z suffix holds for local times. The colons are escaped
+			// so they print as literal colons rather than the culture's time separator.
+			return new PListEntry(PListValueType.Date, dt.ToUniversalTime().ToString(@"yyyy-MM-ddTHH\:mm\:ssZ"));
 		}
 		public static implicit operator PListEntry(byte[] data)
 		{

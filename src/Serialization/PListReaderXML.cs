@@ -1,10 +1,12 @@
 /*
  * Turns XML property-list text into a PListDocument. It reads the plist element's version
- * attribute, then walks its first dict element recursively. Each element's name picks its entry
- * type: arrays and dicts recurse into their children, true and false become Boolean entries, and
- * every other element keeps its text as the raw value.
+ * attribute, then walks its first child element, such as a dict or an array, recursively. Each
+ * element's name picks its entry type: arrays and dicts recurse into their children, true and false
+ * become Boolean entries, and every other element keeps its text as the raw value.
  */
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Xml.Linq;
 using PListLibrary.Documents;
 
@@ -18,9 +20,9 @@ internal static class PListReaderXML
 
 			float version;
 			// A missing or unreadable number leaves version at 0 rather than failing.
-			float.TryParse(xDoc.Element("plist").Attribute("version").Value, out version);
+			float.TryParse(xDoc.Element("plist").Attribute("version")?.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out version);
 
-			PListEntry root = ParseNodeRecursive(xDoc.Element("plist").Element("dict"));
+			PListEntry root = ParseNodeRecursive(xDoc.Element("plist").Elements().FirstOrDefault());
 
 			return new PListDocument(version, root);
 		}

@@ -1,9 +1,9 @@
 /*
- * Builds plist XML text from a PListDocument by appending to one shared static builder. Encode
- * fills the fixed header values, writes the header, then walks the entry tree depth-first: dicts
- * and arrays open a tag, recurse into their children one tab deeper and close it, while leaves
- * take one line each. Every line ends with a carriage return. The builder is emptied only at the
- * end of Encode, so one call must finish before the next starts.
+ * Builds plist XML text from a PListDocument by appending to a static builder that each thread
+ * keeps for itself. Encode starts a fresh builder, fills the fixed header values, writes the
+ * header, then walks the entry tree depth-first: dicts and arrays open a tag, recurse into their
+ * children one tab deeper and close it, while leaves take one line each. Every line ends with a
+ * carriage return.
  */
 using System;
 using System.Text;
@@ -17,7 +17,7 @@ namespace PListLibrary.Serialization
 	internal static class PListSerializerXML
 	{
 		#region Static Attributes & Builders
-		private static readonly StringBuilder sbPList = new StringBuilder();
+		[ThreadStatic] private static StringBuilder sbPList;
 
 		//XML snippets
 		private static string xmlVersion;
@@ -52,6 +52,8 @@ namespace PListLibrary.Serialization
 		#region Encode Method
 		internal static string Encode(PListDocument doc)
 		{
+			// A fresh builder drops text left by an earlier call that threw midway.
+			sbPList = new StringBuilder();
 			// Must run before the header is read, because the header throws while any field is
 			// null.
 			Initialize(doc);
@@ -59,7 +61,7 @@ namespace PListLibrary.Serialization
 			OutValueRecursive(doc.Root, 0);
 			sbPList.Append(_plistFooter);
 			string listAsText = sbPList.ToString();
-			// Clearing here leaves the shared builder empty for the next Encode.
+			// Clearing here leaves this thread's builder empty once the text is taken.
 			sbPList.Clear();
 			return listAsText;
 		}

@@ -1,7 +1,7 @@
 /*
  * Saves plist text to a named file in an existing folder as UTF-8 without a byte-order mark. The
- * public overloads store the text and the combined path in static fields, which WritePList then
- * reads, so these fields must be set first.
+ * public overloads store the text and the combined path in static fields that each thread keeps
+ * for itself, which WritePList then reads, so these fields must be set first.
  */
 using System.Text;
 using System;
@@ -12,8 +12,8 @@ namespace PListLibrary.Serialization
 {
 	internal static class PListWriterXML
 	{
-		private static string _outpath;
-		private static string _serializedPList;
+		[ThreadStatic] private static string _outpath;
+		[ThreadStatic] private static string _serializedPList;
 
 		internal static void WritePListDocument(PListDocument document, string directory, string filename)
 		{
@@ -36,11 +36,8 @@ namespace PListLibrary.Serialization
 		private static void WritePList()
 		{
 			UTF8Encoding UTF8_NO_BOM = new UTF8Encoding(false);
-			// Any exception from writing is caught here and not passed on to the caller.
-			try
-			{ File.WriteAllText(_outpath, _serializedPList, UTF8_NO_BOM); }
-			catch(Exception)
-			{ }
+			// Any exception from writing, such as access denied, is passed on to the caller.
+			File.WriteAllText(_outpath, _serializedPList, UTF8_NO_BOM);
 		}
 
 		private static void ValidateFileName(string filename)

@@ -3,13 +3,14 @@
  * save text, build and edit a document, convert values, and map element names to types.
  */
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using PListLibrary;
 using PListLibrary.Documents;
 using Xunit;
 
-// The serializer and writer keep their work in static fields, so calls must not overlap.
+// One test switches the process's time zone, so tests must not overlap.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PListLibrary.Tests
@@ -27,6 +28,7 @@ namespace PListLibrary.Tests
 			Assert.Equal(new[] { "Name", "Age" }, doc.Root.Keys);
 			Assert.Equal("Ann", (string)doc.Root["Name"]);
 			Assert.Equal(42, (int)doc.Root["Age"]);
+			Assert.Equal(new[] { "a" }, PList.Parse("<plist version=\"1.0\"><array><string>a</string></array></plist>").Root.Children.Select(c => (string)c));
 		}
 
 		[Fact]
@@ -65,6 +67,8 @@ namespace PListLibrary.Tests
 			PList.WritePList("<plist version=\"1.0\"><dict/></plist>", dir, "text.plist");
 
 			Assert.Equal("<plist version=\"1.0\"><dict/></plist>", File.ReadAllText(Path.Combine(dir, "text.plist")));
+			Directory.CreateDirectory(Path.Combine(dir, "busy.plist"));
+			Assert.Throws<UnauthorizedAccessException>(() => PList.WritePList("<plist/>", dir, "busy.plist"));
 			Directory.Delete(dir, true);
 		}
 
@@ -99,6 +103,26 @@ namespace PListLibrary.Tests
 			Assert.Equal("2024-05-06T07:08:09Z", date.RawValue);
 			Assert.Equal(when, ((DateTime)date).ToUniversalTime());
 			Assert.Equal(new byte[] { 1, 2, 255 }, (byte[])(PListEntry)new byte[] { 1, 2, 255 });
+
+			// A local time is stored as UTC, and a real keeps its dot under a comma-decimal culture.
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+				TimeZoneInfo.ClearCachedData();
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal("2024-05-06T07:08:09Z", ((PListEntry)when.ToLocalTime()).RawValue);
+				Assert.Equal("2.5", ((PListEntry)2.5f).RawValue);
+				Assert.Equal(1.5f, (float)new PListEntry("real", "1.5"));
+				Assert.Equal(1.0f, PList.Parse("<plist version=\"1.0\"><dict/></plist>").Version);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

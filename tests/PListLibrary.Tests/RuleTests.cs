@@ -45,9 +45,10 @@ namespace PListLibrary.Tests
 		}
 
 		[Fact]
-		public void Reader_VersionThatIsNotANumberReadsAsZero()
+		public void Reader_MissingOrUnreadableVersionReadsAsZero()
 		{
 			Assert.Equal(0f, PList.Parse("<plist version=\"one\"><dict/></plist>").Version);
+			Assert.Equal(0f, PList.Parse("<plist><dict/></plist>").Version);
 		}
 		#endregion
 
