@@ -104,7 +104,7 @@ namespace PListLibrary.Tests
 			Assert.Equal(when, ((DateTime)date).ToUniversalTime());
 			Assert.Equal(new byte[] { 1, 2, 255 }, (byte[])(PListEntry)new byte[] { 1, 2, 255 });
 
-			// A local time is stored as UTC, and a real keeps its dot under a comma-decimal culture.
+			// A local time is stored as UTC, and reals and the version keep their dot under a comma-decimal culture.
 			string zone = Environment.GetEnvironmentVariable("TZ");
 			CultureInfo culture = CultureInfo.CurrentCulture;
 			try
