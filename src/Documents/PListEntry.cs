@@ -12,9 +12,9 @@ using System.Linq;
 
 namespace PListLibrary.Documents
 {
-		#region Attributes & Ctor
 	public class PListEntry
 	{
+		#region Attributes & Ctor
 		/// <summary>
 		/// Every value is kept as text, e.g. an Integer entry holds "42"; the conversion operators
 		/// parse it when read.

@@ -12,7 +12,7 @@ using PListLibrary.Documents;
 
 namespace PListLibrary.Serialization
 {
-internal static class PListReaderXML
+	internal static class PListReaderXML
 	{
 		internal static PListDocument Parse(string text)
 		{
