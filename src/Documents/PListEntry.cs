@@ -107,12 +107,12 @@ namespace PListLibrary.Documents
 		public IEnumerable<string> Keys { get => _children.Keys.ToArray(); }
 
 		/// <summary>
-		/// List of all the children (key/value pairs) stored in this item. 
+		/// List of all the children (the values under the keys) stored in this item. 
 		/// </summary>
 		public IEnumerable<PListEntry> Children { get => _children.Values.ToArray(); }
 
 		/// <summary>
-		/// What value is stored in this PListItem instance
+		/// What type of value is stored in this PListEntry instance
 		/// </summary>
 		public PListValueType Type { get => _type; }
 
@@ -212,9 +212,9 @@ namespace PListLibrary.Documents
 		{
 			return new PListEntry(PListValueType.Float, f.ToString(CultureInfo.InvariantCulture));
 		}
-		public static implicit operator PListEntry(string i)
+		public static implicit operator PListEntry(string s)
 		{
-			return new PListEntry(PListValueType.String, i.ToString());
+			return new PListEntry(PListValueType.String, s.ToString());
 		}
 		public static implicit operator PListEntry(DateTime dt)
 		{

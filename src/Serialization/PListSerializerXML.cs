@@ -125,9 +125,9 @@ namespace PListLibrary.Serialization
 		private static void AppendData(PListEntry entry,int indentLevel)
 		{
 			//Clean the data
-			string[] cleanValue = { "\t", "\n", "\r", " " };
+			string[] invalidStrings = { "\t", "\n", "\r", " " };
 			string cleanedDataString = entry.RawValue;
-			foreach(string invalidString in cleanValue)
+			foreach(string invalidString in invalidStrings)
 			{
 				cleanedDataString = cleanedDataString.Replace(invalidString, string.Empty);
 			}
