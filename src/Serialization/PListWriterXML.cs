@@ -35,9 +35,8 @@ namespace PListLibrary.Serialization
 
 		private static void WritePList()
 		{
-			UTF8Encoding UTF8_NO_BOM = new UTF8Encoding(false);
 			// Any exception from writing, such as access denied, is passed on to the caller.
-			File.WriteAllText(_outpath, _serializedPList, UTF8_NO_BOM);
+			File.WriteAllText(_outpath, _serializedPList, new UTF8Encoding(false));
 		}
 
 		private static void ValidateFileName(string filename)
